@@ -506,7 +506,7 @@ public class PlayMode : MonoBehaviour
                     game.rxPopup.gameObject.SetActive(true);
 
                     game.rxPopup.getResult.Take(1)
-                        .Select(r => r == ShowResult.Finished)
+                        .Where(r => r == ShowResult.Finished)
                         .Subscribe(__ =>
                         {
                             game.rxPopup.gameObject.SetActive(false);

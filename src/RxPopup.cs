@@ -27,4 +27,14 @@ public class RxPopup : MonoBehaviour
 
         Game.instance.disposableAds.Clear();
     }
+
+    public void OnYesButton()
+    {
+        Game.instance.ui.clickSnd.Play();
+
+        UnityEngine.Advertisements.Advertisement.Show("rewardedVideo", new UnityEngine.Advertisements.ShowOptions
+        {
+            resultCallback = result => getResult.OnNext(result)
+        });
+    }
 }

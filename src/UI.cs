@@ -9,7 +9,6 @@ using UniRx;
 using UniRx.Triggers;
 using System;
 
-using MobileNativePopups;
 
 
 public class UI : MonoBehaviour {
@@ -238,6 +237,10 @@ public static class Extensions {
 		}
 
 		return null;
+	}
+
+	public static void SelectIcon (this Button btn, bool select) {
+		btn.image.overrideSprite = select ? GitarMode.Instance.selectChordIcon : null;
 	}
 }
 
