@@ -178,10 +178,10 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> all = new List<GameObject>();
 
+		// Unloads the scene: every object is destroyed.
 		public static void Reset()
 		{
-			foreach (var g in all) g.destroyed = true;
-			all.Clear();
+			foreach (var g in all.Where(g => g.transform.parent == null).ToArray()) g.Kill();
 			Time.time = 0;
 		}
 
