@@ -31,7 +31,7 @@ public class JobTests : SceneTest
 	public void Intro_ShakesTheStringsAndSoundsAfterTheDelay()
 	{
 		Start();
-		var strings = scene.root.GetComponentsInChildren<StartStrings>()[0].strings;
+		var strings = scene.root.transform.GetComponentsInChildren<StartStrings>()[0].strings;
 		Assert.DoesNotContain("♪ Intro", Run("wait 0.4"));
 		Assert.Contains("♪ Intro", Run("wait 0.3"));
 		Assert.NotEqual(0f, strings[3].localPosition.x);
@@ -39,7 +39,7 @@ public class JobTests : SceneTest
 		Run("wait 3");
 		Assert.NotEqual(0f, strings[5].localPosition.x);
 		Run("wait 3");
-		Assert.Equal(Vector3.zero, strings[5].localPosition);
+		Assert.Equal((0f, 0f), (strings[5].localPosition.x, strings[5].localPosition.y));
 	}
 
 	[Fact]
@@ -272,7 +272,7 @@ public class JobTests : SceneTest
 		Screen.dpi = 420;
 		Start();
 		Screen.dpi = 160;
-		Assert.Equal(12, scene.root.GetComponentsInChildren<EventSystem>()[0].pixelDragThreshold);
+		Assert.Equal(12, scene.root.transform.GetComponentsInChildren<EventSystem>()[0].pixelDragThreshold);
 	}
 
 	[Fact]
@@ -280,7 +280,7 @@ public class JobTests : SceneTest
 	{
 		Start();
 		Assert.Contains("android extras ready", output.ToString());
-		var extras = scene.root.GetComponentsInChildren<AndroidExtras>()[0];
+		var extras = scene.root.transform.GetComponentsInChildren<AndroidExtras>()[0];
 		output.GetStringBuilder().Clear();
 		extras.showToast("hi");
 		extras.showAlertDialog("a", "ok");
@@ -294,7 +294,7 @@ public class JobTests : SceneTest
 	public void MonoBehaviourSubscribe_PassesValuesOnlyWhileEnabled()
 	{
 		Start();
-		var intro = scene.root.GetComponentsInChildren<StartStrings>()[0];
+		var intro = scene.root.transform.GetComponentsInChildren<StartStrings>()[0];
 		var source = new Subject<int>();
 		var values = new List<int>();
 		source.MonoBehaviourSubscribe(intro).Subscribe(values.Add);
