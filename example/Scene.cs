@@ -319,7 +319,7 @@ public class Scene
 		takt.GetComponent<RectTransform>().sizeDelta = new Vector2(75, 300);
 		for (int j = 0; j < 6; j++)
 		{
-			var note = Img(takt.gameObject, "Note" + j);
+			var note = Add<Image>(takt.gameObject, "Note" + j);
 			note.sprite = dot;
 			takt.imageList.Add(note);
 			takt.textList.Add(Txt(note.gameObject, "Fret", ""));
