@@ -11,8 +11,8 @@ public class PlayerPrefsSerializer
         {
 			MemoryStream m = new MemoryStream();
 			bf.Serialize(m, serializableObject);
-			string key = Convert.ToBase64String(m.ToArray());
-			PlayerPrefs.SetString(prefKey, key);
+			string stringValue = Convert.ToBase64String(m.ToArray());
+			PlayerPrefs.SetString(prefKey, stringValue);
         }
 
         public static object Load(string prefKey)
@@ -34,7 +34,6 @@ public class PlayerPrefsSerializer
 				
             string stringValue = PlayerPrefs.GetString(prefKey);
 			MemoryStream m = new MemoryStream(Convert.FromBase64String(stringValue));
-			T deserializedObject = (T)bf.Deserialize(m);
-			return deserializedObject;
+			return (T)bf.Deserialize(m);
         }
 }
