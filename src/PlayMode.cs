@@ -111,11 +111,11 @@ public class PlayMode : MonoBehaviour
     private float otstupX = 330;
     private float width = 75;
 
-    private CompositeDisposable disposoble;
+    private CompositeDisposable disposable;
 
     void OnEnable()
     {
-        disposoble = new CompositeDisposable();
+        disposable = new CompositeDisposable();
 
         isAutoPlay.Value = false;
 
@@ -221,7 +221,7 @@ public class PlayMode : MonoBehaviour
 
         string tabs = trackInfo.tabs;
 
-        int name_tabs = 0;
+        int num_string = 0;
 
         for (int i = 0; i < tabs.Length; i++)
         {
@@ -230,15 +230,15 @@ public class PlayMode : MonoBehaviour
 
             if (int.TryParse(c.ToString(), out txt_to_digit))
             {
-                track[name_tabs].Add(txt_to_digit);
+                track[num_string].Add(txt_to_digit);
             }
             else
             {
                 if (c == '-')
-                    track[name_tabs].Add(-1);
+                    track[num_string].Add(-1);
 
                 if (c == '$')
-                    name_tabs++;
+                    num_string++;
 
                 if (c == '#')
                 {
@@ -254,8 +254,8 @@ public class PlayMode : MonoBehaviour
                 }
             }
 
-            if (name_tabs == (game.choose != 2 ? 6 : 4))
-                name_tabs = 0;
+            if (num_string == (game.choose != 2 ? 6 : 4))
+                num_string = 0;
         }
     }
 
@@ -290,21 +290,19 @@ public class PlayMode : MonoBehaviour
             // перебор струн
             for (int j = 0; j < track.Length; j++)
             {
-                Takt t = tk.GetComponent<Takt>();
-
                 if (track[j][i] == -1)
                 {
-                    t.textList[j].transform.parent.gameObject.SetActive(false);
+                    tak.textList[j].transform.parent.gameObject.SetActive(false);
 
                     if (game.choose == 2)
                     {
-                        t.textList[4].transform.parent.gameObject.SetActive(false);
-                        t.textList[5].transform.parent.gameObject.SetActive(false);
+                        tak.textList[4].transform.parent.gameObject.SetActive(false);
+                        tak.textList[5].transform.parent.gameObject.SetActive(false);
                     }
                 }
                 else
                 {
-                    t.textList[j].text = track[j][i].ToString();
+                    tak.textList[j].text = track[j][i].ToString();
                 }
             }
         }
@@ -455,7 +453,7 @@ public class PlayMode : MonoBehaviour
         if (!_snd)
             game.ui.clickSnd.Play();
 
-        disposoble.Clear();
+        disposable.Clear();
         melodyObj.SetActive(true);
 
         isAutoPlay.Value = false;
@@ -518,7 +516,7 @@ public class PlayMode : MonoBehaviour
 
 
                 game.ui.clickSnd.Play();
-            }).AddTo(disposoble);
+            }).AddTo(disposable);
 
             melodyItemList.Add(melody);
         }
@@ -545,8 +543,7 @@ public class PlayMode : MonoBehaviour
         if (currentMelody != null)
         {
             // select melody
-            var tempp = melodyItemList.FirstOrDefault(x => x.nameText.text == currentMelody);
-            clickTrack(tempp);
+            clickTrack(melodyItemList.FirstOrDefault(x => x.nameText.text == currentMelody));
         }
     }
 
