@@ -143,8 +143,7 @@ public class GitarMode : MonoBehaviour {
             .Do(_ => game.ui.clickSnd.Play())
             .Do(btn => {
 
-                List<Button> chords = p.cs.ToList();
-                chords.ForEach(b => b.SelectIcon(false));
+                p.cs.ToList().ForEach(b => b.SelectIcon(false));
 
                 chordButtons.ToList().ForEach(b => b.image.sprite = UnselectChord);
 
@@ -164,8 +163,7 @@ public class GitarMode : MonoBehaviour {
             .Do(_ => game.ui.clickSnd.Play())
             .Do(btn => {
 
-                List<Button> chords = p.cs.ToList();
-                chords.ForEach(b => b.SelectIcon(false));
+                p.cs.ToList().ForEach(b => b.SelectIcon(false));
 
                 chordButtons.ToList().ForEach(b => b.image.sprite = UnselectChord);
              
