@@ -53,7 +53,7 @@ public class Game : MonoBehaviour
 						GuitarMode.Chords44Button.ToObservable())
 				.Where(b => !b.gameObject.Child("LockButton"))
 				.Select(b => b.gameObject.Child("ChordText").GetComponent<UnityEngine.UI.Text>().text.ToLower())
-				.SelectMany(chord => Observable.Range(0, 4).Select(game => "unlock" + game + chord))
+				.SelectMany(chord => Observable.Range(0, 4).Select(guitar => "unlock" + guitar + chord))
 				.Subscribe(prefKey => PlayerPrefs.SetInt(prefKey, 1));	
 	}
 
