@@ -10,7 +10,7 @@ public class Chord : MonoBehaviour {
 		/// <summary>
 		/// Unity applies this range to each element of the list in the inspector.
 		/// </summary>
-		[Range(6, -1)]
+		[Range(-1, 6)]
 		public List<int> frets;
 	}
 
